@@ -1,6 +1,5 @@
 using ZXing.Net.Mobile.Forms;
 using JalmeRio.Models;
-using JalmeRio.Models.Enums;
 using Plugin.Media;
 using Xamarin.Forms;
 using Xamarin.Essentials;

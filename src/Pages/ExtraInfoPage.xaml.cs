@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using JalmeRio.Repositories;
 using JalmeRio.Models;
-using JalmeRio.Css;
 using JalmeRio.Api;
 using JalmeRio.Services;
 using JalmeRio.Helpers;

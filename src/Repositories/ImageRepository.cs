@@ -3,7 +3,6 @@ using System.Linq;
 using JalmeRio.Api;
 using JalmeRio.ApiModels;
 using JalmeRio.Models;
-using Syncfusion.XForms.ImageEditor;
 
 namespace JalmeRio.Repositories
 {

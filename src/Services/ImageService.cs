@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using JalmeRio.Api;
-using JalmeRio.Facades;
 using JalmeRio.Helpers;
 using JalmeRio.Interfaces;
 using JalmeRio.Models;

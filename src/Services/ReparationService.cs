@@ -1,6 +1,5 @@
 using JalmeRio.Api;
 using JalmeRio.ApiModels;
-using JalmeRio.Facades;
 using JalmeRio.Factories;
 using JalmeRio.Helpers;
 using JalmeRio.Models;
