@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+namespace JalmeRio.Tests
+{
+    /// <summary>The stand-in server and phone, started as the processes they are.</summary>
+    public static class Harness
+    {
+        static readonly string Root = FindRoot();
+        static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+
+        public static string Data(string file) => Path.Combine(AppContext.BaseDirectory, "data", file);
+
+        static string FindRoot()
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "JalmeRio.sln"))) folder = folder.Parent;
+            return folder.FullName;
+        }
+
+        internal static string Dll(string project) => Path.Combine(Root, "stubs", project, "bin", Configuration, "net10.0", project + ".dll");
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public static string NewAppData()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "jalmerio-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Runs the phone with these commands, one a line, and gives the screen after each
+        /// (index 0 is the screen at start).</summary>
+        public static List<string> RunPhone(string appData, string server, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + Dll("Phone") + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            start.Environment["APP_DATA"] = appData;
+            start.Environment["JALMERIO_SERVER"] = server;
+            using var phone = Process.Start(start);
+            phone.ErrorDataReceived += (s, e) => { };
+            phone.BeginErrorReadLine();
+            foreach (var command in commands) phone.StandardInput.WriteLine(command);
+            phone.StandardInput.WriteLine("quit");
+            var output = phone.StandardOutput.ReadToEnd();
+            if (!phone.WaitForExit(120000)) phone.Kill(true);
+            var screens = new List<string>();
+            foreach (var part in ("\n" + output).Split("\n> "))
+                screens.Add(part.Trim());
+            return screens;
+        }
+    }
+
+    /// <summary>The inspection server stand-in on a free port of this machine.</summary>
+    public sealed class Server : IDisposable
+    {
+        readonly Process process;
+
+        public Server(string dataFile = null)
+        {
+            Port = Harness.FreePort();
+            var start = new ProcessStartInfo("dotnet", "\"" + Harness.Dll("Server") + "\" " + Port + (dataFile == null ? "" : " \"" + dataFile + "\""))
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            process = Process.Start(start);
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            using var client = new HttpClient();
+            for (var i = 0; i < 100; i++)
+            {
+                try { if (client.GetAsync(Address + "/").Result.IsSuccessStatusCode) return; }
+                catch (AggregateException) { }
+                Thread.Sleep(100);
+            }
+            throw new InvalidOperationException("The server did not start");
+        }
+
+        public int Port { get; }
+
+        public string Address => "http://127.0.0.1:" + Port;
+
+        /// <summary>What the server holds under this path, as the app would read it after logging in.</summary>
+        public JsonNode Get(string path, string username = "inspecteur", string password = "geheim")
+        {
+            using var client = new HttpClient { BaseAddress = new Uri(Address + "/service_app.php/AppInno/") };
+            var login = client.PostAsync("login", new MultipartFormDataContent { { new StringContent(username), "username" }, { new StringContent(password), "password" } }).Result;
+            var token = JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["AuthenticationToken"].ToString();
+            client.DefaultRequestHeaders.Add("token", token);
+            return JsonNode.Parse(client.GetStringAsync(path).Result);
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(true); } catch (InvalidOperationException) { }
+            process.Dispose();
+        }
+    }
+}
