@@ -23,6 +23,7 @@ int Int(string text) => int.TryParse(text, out var value) ? value : 0;
 
 var builder = WebApplication.CreateBuilder();
 builder.Logging.ClearProviders();
+builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
 builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 var app = builder.Build();
 

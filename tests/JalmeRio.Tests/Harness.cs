@@ -65,8 +65,9 @@ namespace JalmeRio.Tests
             var output = phone.StandardOutput.ReadToEnd();
             if (!phone.WaitForExit(120000)) phone.Kill(true);
             var screens = new List<string>();
-            foreach (var part in ("\n" + output).Split("\n> "))
-                screens.Add(part.Trim());
+            foreach (var part in ("\n" + output).Split("\n> ").Skip(1))
+                screens.Add(part.Substring(part.IndexOf('\n') + 1).Trim());
+            screens.Insert(0, output.Split("\n> ")[0].Trim());
             return screens;
         }
     }
