@@ -64,6 +64,7 @@ namespace JalmeRio.Pages
                     // not ready to send.
                     switch (Global.InspectionType)
                     {
+                        case InspectionType.WithBarcode:
                         case InspectionType.WithBarcodeAndNewPoint:
                         case InspectionType.WithoutBarcodeAndNewPoint:
                             result = await AddService.SendAddNew(Global);

@@ -130,7 +130,8 @@ namespace JalmeRio.Pages
                 realSize = DependencyService.Get<IImageSizeCalculator>().GetRealImageSize(path);
 
                 if (Global.InspectionType == InspectionType.WithoutBarcodeAndNewPoint || 
-                    Global.InspectionType == InspectionType.WithBarcodeNewPoint)
+                    Global.InspectionType == InspectionType.WithBarcodeNewPoint ||
+                    (Global.InspectionType == InspectionType.WithBarcode && !(Global.TekeningX > 0 && Global.TekeningY > 0)))
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -365,7 +366,7 @@ namespace JalmeRio.Pages
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        if (Global.InspectionType == InspectionType.WithoutBarcodeAndNewPoint || Global.InspectionType == InspectionType.WithBarcodeNewPoint)
+                        if (crosshairAbsoluteContainer.IsVisible)
                         {
                             // This captures whichever container is visible for the current
                             // inspection type.
