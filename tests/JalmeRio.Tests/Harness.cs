@@ -46,7 +46,7 @@ namespace JalmeRio.Tests
 
         /// <summary>Runs the phone with these commands, one a line, and gives the screen after each
         /// (index 0 is the screen at start).</summary>
-        public static List<string> RunPhone(string appData, string server, params string[] commands)
+        public static Screens RunPhone(string appData, string server, params string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Dll("Phone") + "\"")
             {
@@ -64,11 +64,27 @@ namespace JalmeRio.Tests
             phone.StandardInput.WriteLine("quit");
             var output = phone.StandardOutput.ReadToEnd();
             if (!phone.WaitForExit(120000)) phone.Kill(true);
-            var screens = new List<string>();
+            var screens = new Screens();
+            screens.Add(output.Split("\n> ")[0].Trim());
             foreach (var part in ("\n" + output).Split("\n> ").Skip(1))
+            {
+                screens.Commands.Add(part.Substring(0, part.IndexOf('\n')).Trim());
                 screens.Add(part.Substring(part.IndexOf('\n') + 1).Trim());
-            screens.Insert(0, output.Split("\n> ")[0].Trim());
+            }
             return screens;
+        }
+    }
+
+    /// <summary>The screens the phone showed: at start, then after each command.</summary>
+    public class Screens : List<string>
+    {
+        public List<string> Commands { get; } = new List<string>();
+
+        /// <summary>The screen after the nth time (from 1) this command was given.</summary>
+        public string After(string command, int nth = 1)
+        {
+            var index = Commands.Select((c, i) => (c, i)).Where(x => x.c == command).Skip(nth - 1).First().i;
+            return this[index + 1];
         }
     }
 
