@@ -106,12 +106,27 @@ namespace Phone
                     var tap = i.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? " (tap)" : "";
                     return "Image" + label + ": " + Source(i.Source) + tap;
                 case Frame f when f.Content == null:
-                    return "Marker " + f.ClassId + " (" + ColorName(f.BackgroundColor) + ") at " + (int)f.X + "," + (int)f.Y;
+                    var center = OnScreen(f, new Point(f.Width / 2, f.Height / 2));
+                    return "Marker " + f.ClassId + " (" + ColorName(f.BackgroundColor) + ") at " + (int)center.X + "," + (int)center.Y;
                 case MR.Gestures.AbsoluteLayout _:
                     return "Map" + label + " (tap x y)";
                 default:
                     return null;
             }
+        }
+
+        /// <summary>Where a point of an element lies in the map view (or page) that holds it, after
+        /// each element's place, scale about its anchor and translation.</summary>
+        static Point OnScreen(VisualElement element, Point point)
+        {
+            while (element != null && !(element is MR.Gestures.AbsoluteLayout) && !(element is Page))
+            {
+                var anchor = new Point(element.AnchorX * element.Width, element.AnchorY * element.Height);
+                point = new Point((point.X - anchor.X) * element.Scale + anchor.X + element.TranslationX + element.X,
+                    (point.Y - anchor.Y) * element.Scale + anchor.Y + element.TranslationY + element.Y);
+                element = element.Parent as VisualElement;
+            }
+            return point;
         }
 
         static string Source(ImageSource source) => source is FileImageSource file ? file.File : source?.ToString() ?? "(none)";
