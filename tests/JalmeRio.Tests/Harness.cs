@@ -119,13 +119,19 @@ namespace JalmeRio.Tests
 
         public string Address => "http://127.0.0.1:" + Port;
 
+        /// <summary>A token from logging in.</summary>
+        public string Token(string username = "inspecteur", string password = "geheim")
+        {
+            using var client = new HttpClient();
+            var login = client.PostAsync(Address + "/service_app.php/AppInno/login", new MultipartFormDataContent { { new StringContent(username), "username" }, { new StringContent(password), "password" } }).Result;
+            return JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["AuthenticationToken"].ToString();
+        }
+
         /// <summary>What the server holds under this path, as the app would read it after logging in.</summary>
-        public JsonNode Get(string path, string username = "inspecteur", string password = "geheim")
+        public JsonNode Get(string path)
         {
             using var client = new HttpClient { BaseAddress = new Uri(Address + "/service_app.php/AppInno/") };
-            var login = client.PostAsync("login", new MultipartFormDataContent { { new StringContent(username), "username" }, { new StringContent(password), "password" } }).Result;
-            var token = JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["AuthenticationToken"].ToString();
-            client.DefaultRequestHeaders.Add("token", token);
+            client.DefaultRequestHeaders.Add("token", Token());
             return JsonNode.Parse(client.GetStringAsync(path).Result);
         }
 
