@@ -12,7 +12,12 @@ var port = args.Length > 0 ? args[0] : "5080";
 var dataFile = args.Length > 1 ? Path.GetFullPath(args[1]) : Path.Combine(AppContext.BaseDirectory, "data", "data.json");
 var dataFolder = Path.GetDirectoryName(dataFile);
 var data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
-var tokens = new ConcurrentDictionary<string, string>();
+// Tokens outlive a restart of the server on the same port, as a real server's sessions do.
+var state = Path.Combine(Path.GetTempPath(), "jalmerio-server-" + port);
+var tokenFile = Path.Combine(state, "tokens.json");
+var tokens = File.Exists(tokenFile)
+    ? new ConcurrentDictionary<string, string>(JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(tokenFile)))
+    : new ConcurrentDictionary<string, string>();
 var gate = new object();
 
 JsonObject Obj(string name) => data[name] as JsonObject ?? (JsonObject)(data[name] = new JsonObject());
@@ -48,6 +53,8 @@ api.MapPost("/login", async (HttpRequest request) =>
     if (user == null) return Results.Unauthorized();
     var token = Guid.NewGuid().ToString("N");
     tokens[token] = (string)user["username"];
+    Directory.CreateDirectory(state);
+    lock (gate) File.WriteAllText(tokenFile, JsonSerializer.Serialize(tokens));
     return Results.Json(new { AuthenticationToken = token, Expires = DateTime.Now.AddMonths(1).ToString("yyyy-MM-dd HH:mm:ss"), Restriction = (bool?)user["restriction"] ?? false });
 });
 
@@ -125,7 +132,7 @@ int KeepPhoto(IFormCollection form, string part, string idField)
     if (file == null || file.Length == 0) return Int(form[idField]);
     var images = Obj("images");
     var id = images.Select(i => Int(i.Key)).DefaultIfEmpty(9000).Max() + 1;
-    var path = Path.Combine(Path.GetTempPath(), "jalmerio-server-" + port, id + ".jpg");
+    var path = Path.Combine(state, id + ".jpg");
     Directory.CreateDirectory(Path.GetDirectoryName(path));
     using (var target = File.Create(path)) file.CopyTo(target);
     images[id.ToString()] = path;
@@ -206,7 +213,7 @@ api.MapPost("/add", async (HttpRequest request) =>
 // A file the app uploads, kept by its folder and id.
 app.MapPost("/api/file", async (HttpRequest request, string id, string folder, string folderid) =>
 {
-    var path = Path.Combine(Path.GetTempPath(), "jalmerio-server-" + port, "files", folder ?? "", folderid ?? "", Path.GetFileName(id ?? "file"));
+    var path = Path.Combine(state, "files", folder ?? "", folderid ?? "", Path.GetFileName(id ?? "file"));
     Directory.CreateDirectory(Path.GetDirectoryName(path));
     using (var target = File.Create(path)) await request.Body.CopyToAsync(target);
     return Results.Ok();

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using System.Threading;
 
@@ -44,9 +46,10 @@ namespace JalmeRio.Tests
             return folder;
         }
 
-        /// <summary>Runs the phone with these commands, one a line, and gives the screen after each
-        /// (index 0 is the screen at start).</summary>
-        public static Screens RunPhone(string appData, string server, params string[] commands)
+        /// <summary>Runs the phone with these steps and gives the screen after each command (index 0 is
+        /// the screen at start). A step is a command line, or an action run once the phone has done
+        /// every command before it (such as stopping the server).</summary>
+        public static Screens RunPhone(string appData, string server, params object[] steps)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Dll("Phone") + "\"")
             {
@@ -58,15 +61,35 @@ namespace JalmeRio.Tests
             start.Environment["APP_DATA"] = appData;
             start.Environment["JALMERIO_SERVER"] = server;
             using var phone = Process.Start(start);
+            var output = new StringBuilder();
+            phone.OutputDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };
             phone.ErrorDataReceived += (s, e) => { };
+            phone.BeginOutputReadLine();
             phone.BeginErrorReadLine();
-            foreach (var command in commands) phone.StandardInput.WriteLine(command);
+            var marks = 0;
+            foreach (var step in steps)
+            {
+                if (step is Action action)
+                {
+                    // The phone does its commands in turn: once it echoes this one, all before it are done.
+                    marks++;
+                    phone.StandardInput.WriteLine("screen");
+                    while (true)
+                    {
+                        lock (output) if (Regex.Matches(output.ToString(), "\n> screen\n").Count >= marks) break;
+                        Thread.Sleep(50);
+                    }
+                    action();
+                }
+                else phone.StandardInput.WriteLine((string)step);
+            }
             phone.StandardInput.WriteLine("quit");
-            var output = phone.StandardOutput.ReadToEnd();
-            if (!phone.WaitForExit(120000)) phone.Kill(true);
+            if (!phone.WaitForExit(180000)) phone.Kill(true);
+            phone.WaitForExit();
+            var text = output.ToString();
             var screens = new Screens();
-            screens.Add(output.Split("\n> ")[0].Trim());
-            foreach (var part in ("\n" + output).Split("\n> ").Skip(1))
+            screens.Add(text.Split("\n> ")[0].Trim());
+            foreach (var part in ("\n" + text).Split("\n> ").Skip(1))
             {
                 screens.Commands.Add(part.Substring(0, part.IndexOf('\n')).Trim());
                 screens.Add(part.Substring(part.IndexOf('\n') + 1).Trim());
@@ -91,11 +114,19 @@ namespace JalmeRio.Tests
     /// <summary>The inspection server stand-in on a free port of this machine.</summary>
     public sealed class Server : IDisposable
     {
-        readonly Process process;
+        readonly string dataFile;
+        Process process;
 
         public Server(string dataFile = null)
         {
+            this.dataFile = dataFile;
             Port = Harness.FreePort();
+            Start();
+        }
+
+        /// <summary>Starts the server (again) on its port, with the data it started with.</summary>
+        public void Start()
+        {
             var start = new ProcessStartInfo("dotnet", "\"" + Harness.Dll("Server") + "\" " + Port + (dataFile == null ? "" : " \"" + dataFile + "\""))
             {
                 RedirectStandardOutput = true,
@@ -113,6 +144,12 @@ namespace JalmeRio.Tests
                 Thread.Sleep(100);
             }
             throw new InvalidOperationException("The server did not start");
+        }
+
+        public void Stop()
+        {
+            try { process.Kill(true); process.WaitForExit(); } catch (InvalidOperationException) { }
+            process.Dispose();
         }
 
         public int Port { get; }
@@ -135,10 +172,6 @@ namespace JalmeRio.Tests
             return JsonNode.Parse(client.GetStringAsync(path).Result);
         }
 
-        public void Dispose()
-        {
-            try { process.Kill(true); } catch (InvalidOperationException) { }
-            process.Dispose();
-        }
+        public void Dispose() => Stop();
     }
 }
