@@ -12,11 +12,12 @@ namespace JalmeRio.Tests
         public void A_new_report_is_placed_under_the_crosshair_and_gets_the_next_follow_number()
         {
             using var server = new Server();
-            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, Steps.ToDashboard().Then(
+            var appData = Harness.NewAppData();
+            var screens = Harness.RunPhone(appData, server.Address, Steps.ToDashboard().Then(
                 "tap Melden via tekening", "tap Nieuwe melding", "tap mapButton", "tap saveButton",
                 "photo " + Photo, "tap photoButton", "answer Maak een nieuwe foto", "tap sendButton",
                 "pick statusPicker 0", "tap nextButton", "type onderdeel Wand", "tap Verstuur", "wait Verstuurd", "answer Ok",
-                "answer Ja"));
+                "answer Ja", "pinch crosshairContainer 2 180 196", "pan crosshairContainer 30 0", "tap saveButton"));
             Assert.Contains("Image crosshair: crosshair", screens.After("tap mapButton"));
 
             var sent = server.Get("controlenew?tekid=101").AsObject().Single(c => c.Value["onderdeel"].ToString() == "Wand").Value;
@@ -27,8 +28,13 @@ namespace JalmeRio.Tests
 
             // After a report on a map the Dashboard offers a new one on the same map.
             Assert.Contains("-- alert \"Nieuwe melding, zelfde tekening?\"", screens.After("answer Ok"));
-            Assert.Contains("Image crosshairMapImage: ", screens.Last());
-            Assert.Contains("101.jpg", screens.Last());
+            Assert.Contains("101.jpg", screens.After("answer Ja"));
+
+            // Zoomed in twice as far, a pan of 30 points moves the crosshair 50 map pixels.
+            using var db = Database.Open(appData);
+            var next = db.Query<Models.Global>("SELECT * FROM Global WHERE IsEdited = 1").Single();
+            Assert.Equal(101, next.TekeningId);
+            Assert.InRange(next.TekeningX, 545, 555);
         }
 
         [Fact]
