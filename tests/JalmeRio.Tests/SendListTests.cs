@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -93,6 +94,26 @@ namespace JalmeRio.Tests
             Assert.Contains("-- alert \"Gelukt!\": Alle meldingen zijn verzonden.", screens.After("tap Alles versturen"));
             Assert.Contains("ListView ItemList: (empty)", screens.Last());
             Assert.Equal(2, server.Get("controlenew?tekid=101").AsObject().Count(c => c.Value["onderdeel"].ToString() == "Offline gemeld"));
+        }
+
+        [Fact]
+        public void A_send_the_server_refuses_stays_in_the_list_with_its_state()
+        {
+            using var server = new Server();
+            // The server forgets its sessions while the phone is offline.
+            Action restartWithoutSessions = () =>
+            {
+                File.Delete(Path.Combine(Path.GetTempPath(), "jalmerio-server-" + server.Port, "tokens.json"));
+                server.Start();
+            };
+            var steps = Steps.ToDashboard().Cast<object>().Concat(MapReportToSend).Append((Action)server.Stop).Concat(new[]
+            {
+                "tap Verstuur", "wait Niet verstuurd", "answer Ok", "answer Nee", "tap Instellingen", "tap Verzendlijst: Gereed"
+            }).Append(restartWithoutSessions).Concat(new[] { "row ItemList 0", "wait Niet verstuurd", "answer Ok" }).ToArray();
+            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, steps);
+            Assert.Contains("-- alert \"Niet verstuurd\": Er is een onverwachte fout opgetreden.", screens.After("row ItemList 0"));
+            Assert.Contains("row 0: Label: ", screens.Last());
+            Assert.Contains("Label: Unauthorized", screens.Last());
         }
 
         [Fact]
