@@ -55,8 +55,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public bool IsCurrent => Thread.CurrentThread == thread;
 
-        public DateTime LastActivity { get; private set; } = DateTime.Now;
-
         public bool Idle => Volatile.Read(ref busy) == 0;
 
         public override void Post(SendOrPostCallback d, object state)
@@ -93,11 +91,7 @@ namespace Xamarin.Forms.Platform.Android
                 var work = queue.Take();
                 try { work(); }
                 catch (Exception e) { Console.Error.WriteLine("Unhandled on the UI thread: " + e); }
-                finally
-                {
-                    LastActivity = DateTime.Now;
-                    Interlocked.Decrement(ref busy);
-                }
+                finally { Interlocked.Decrement(ref busy); }
             }
         }
 

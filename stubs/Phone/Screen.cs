@@ -155,7 +155,7 @@ namespace Phone
         static Dictionary<Element, string> Names(Page page)
         {
             var names = new Dictionary<Element, string>();
-            foreach (var owner in Enumerable.Prepend(Visible(page), (Element)page).Concat(PhonePlatform.TopPage is Page p ? new[] { p } : new Page[0]))
+            foreach (var owner in Enumerable.Prepend(Visible(page), (Element)page))
             {
                 if (owner.GetType().Assembly == typeof(View).Assembly) continue;
                 foreach (var field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
