@@ -113,7 +113,6 @@ namespace PCLStorage
 
         public Task<IFile> GetFileAsync(string name)
         {
-            // A name with folders in it is looked up under this folder, as the library does.
             var path = Child(name);
             if (!File.Exists(path)) throw new FileNotFoundException(path);
             return Task.FromResult<IFile>(new LocalFile(path));
