@@ -263,8 +263,9 @@ namespace JalmeRio.Api
 
         /// <summary>
         /// Images are cached in LocalStorage/Cache under the last path segment plus ".jpg", e.g.
-        /// "api/image/42" becomes "42.jpg". The download runs only when that file is absent.
-        /// Returns null for a non-success status or an empty body.
+        /// "api/image/42" becomes "42.jpg". The download runs only when that file is absent;
+        /// otherwise the cached file is returned. Returns null for a non-success status, an empty
+        /// body, or when every attempt throws.
         /// </summary>
         public static async Task<RotationResult> DownloadFile(string path)
         {
@@ -331,17 +332,35 @@ namespace JalmeRio.Api
 
             string localPath = null;
 
-            if (response.IsSuccessStatusCode)
+            if (response == null)
+            {
+                // Nothing was downloaded: the file was cached already, or every attempt threw.
+                if (await cacheFolder.CheckExistsAsync(filename) == ExistenceCheckResult.NotFound)
+                {
+                    return null;
+                }
+
+                localPath = cacheFolder.Path + "/" + filename;
+
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    var res = DependencyService.Get<IImageRotationService>().Rotate(localPath, true);
+                    res.Path = localPath;
+                    tcs.SetResult(res);
+                });
+            }
+            else if (response.IsSuccessStatusCode)
             {
 
                 var icon = await response.Content.ReadAsByteArrayAsync();
+                response.Dispose();
 
                 if (icon != null && icon.Length > 0)
                 {
                     // ReplaceExisting overwrites any file of the same name.
                     var file = await cacheFolder.CreateFileAsync(filename, CreationCollisionOption.ReplaceExisting);
 
-                    var fileStream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite);
+                    using var fileStream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite);
 
                     await fileStream.WriteAsync(icon, 0, icon.Count());
 
@@ -349,7 +368,6 @@ namespace JalmeRio.Api
 
                     fileStream.Dispose();
                     icon = null;
-                    response.Dispose();
 
 
                     // Rotation runs on the main thread and hands its result back through tcs, with
@@ -372,10 +390,11 @@ namespace JalmeRio.Api
             }
             else
             {
+                response.Dispose();
                 tcs.SetResult(null);
             }
 
-            return tcs.Task.Result;
+            return await tcs.Task;
 
         }
 
@@ -411,7 +430,7 @@ namespace JalmeRio.Api
             try
             {
                 var file = await FileSystem.Current.LocalStorage.GetFileAsync(fileName);
-                System.IO.Stream str = file.OpenAsync(PCLStorage.FileAccess.Read).Result;
+                using System.IO.Stream str = file.OpenAsync(PCLStorage.FileAccess.Read).Result;
 
                 var bArray = readFileToBytes(str);
 

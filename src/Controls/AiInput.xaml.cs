@@ -25,9 +25,9 @@ namespace JalmeRio.Controls
             InitializeComponent();
 
             questionInput.Completed += (sender, e) => { Edited?.Invoke(questionInput.Text); };
-            // Focus also reports the current text, so the page receives the value even when the
-            // user leaves without pressing Completed.
-            questionInput.Focused += (sender, e) => { if (e.IsFocused) Edited?.Invoke(questionInput.Text); };
+            // Losing focus also reports the current text, so the page receives the value even when
+            // the user leaves without pressing Completed.
+            questionInput.Unfocused += (sender, e) => { if (!e.IsFocused) Edited?.Invoke(questionInput.Text); };
             // A null SelectedItem (index -1 or an empty list) is not reported.
             picker.SelectedIndexChanged += (sender, e) => { if (picker.SelectedItem != null) Edited?.Invoke(picker.SelectedItem.ToString()); };
         }

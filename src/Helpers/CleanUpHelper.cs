@@ -25,8 +25,10 @@ namespace JalmeRio.Helpers
                 var folder = await PCLStorage.FileSystem.Current.LocalStorage.GetFolderAsync("Cache");
                 await folder.DeleteAsync();
             });
-            // Only the stored password is removed; other saved properties stay.
+            // Only the stored password is removed, from the secure storage and any plain copy in
+            // the properties; other saved properties stay.
             Application.Current.Properties.Remove("Password");
+            Xamarin.Essentials.SecureStorage.Remove("Password");
         }
     }
 }

@@ -14,25 +14,33 @@ namespace JalmeRio.Helpers
     {
         public static async Task<List<ApiProjectResult>> SyncProjectsAndResponsibles()
         {
-            // Local projects and responsibles are deleted before the download; if it returns null,
-            // the tables stay empty.
-            ProjectRepository.DeleteAll();
-            ResponsibleRepository.DeleteAll();
             var projects = await ProjectService.GetAll();
             if (projects != null)
             {
-                // The inserts run in one transaction; an exception before Commit leaves it open.
+                // Local projects and responsibles are replaced in one transaction only after the
+                // download; when it returns null, or an insert throws, the stored ones stay.
                 App.Database.Connection.BeginTransaction();
-                foreach (var project in projects)
+                try
                 {
-                    ProjectRepository.AddProject(project);
-                    // Verantw must not be null, or the loop throws inside the open transaction.
-                    foreach (var responsible in project.Verantw)
+                    ProjectRepository.DeleteAll();
+                    ResponsibleRepository.DeleteAll();
+                    foreach (var project in projects)
                     {
-                        ResponsibleRepository.AddResponsible(responsible, project.Id);
+                        ProjectRepository.AddProject(project);
+                        // Verantw must not be null, or the loop throws and the transaction is
+                        // rolled back.
+                        foreach (var responsible in project.Verantw)
+                        {
+                            ResponsibleRepository.AddResponsible(responsible, project.Id);
+                        }
                     }
+                    App.Database.Connection.Commit();
                 }
-                App.Database.Connection.Commit();
+                catch
+                {
+                    App.Database.Connection.Rollback();
+                    throw;
+                }
             }
             return projects;
         }
@@ -146,12 +154,12 @@ namespace JalmeRio.Helpers
 
         public static async Task<int> SyncControlePoints()
         {
-            // All points, including unsent local ones, are deleted before the server list is
-            // fetched.
-            GlobalRepository.DeleteAll();
+            // All points, including unsent local ones, are replaced by the server list once it
+            // has been fetched; when the fetch returns null they stay.
             var result = await ControleService.GetAll();
             if (result != null)
             {
+                GlobalRepository.DeleteAll();
                 App.Database.Connection.BeginTransaction();
                 foreach (var point in result.Values)
                 {
@@ -169,11 +177,12 @@ namespace JalmeRio.Helpers
 
         public static async Task<int> SyncBarcodes()
         {
-            // All barcodes are cleared first, so a null result leaves none stored.
-            BarcodeRepository.DeleteAll();
+            // All barcodes are replaced once the new ones have been fetched; a null result leaves
+            // the stored ones.
             var barcodes = await BarcodeService.GetBarcodes();
             if (barcodes != null)
             {
+                BarcodeRepository.DeleteAll();
                 App.Database.Connection.BeginTransaction();
                 foreach (var barcode in barcodes)
                 {
@@ -188,11 +197,11 @@ namespace JalmeRio.Helpers
         public static async Task<int> SyncBarcodesForLocation(int id)
         {
             // This replaces all stored barcodes with those of one location, not just that
-            // location's.
-            BarcodeRepository.DeleteAll();
+            // location's, once they have been fetched.
             var barcodes = await BarcodeService.GetBarcodesForLocation(id);
             if (barcodes != null)
             {
+                BarcodeRepository.DeleteAll();
                 App.Database.Connection.BeginTransaction();
                 foreach (var barcode in barcodes)
                 {

@@ -104,9 +104,8 @@ namespace JalmeRio.Pages
             // the lists are already loaded, so the current selection is kept.
             if (this.locationPicker.Items.Count > 0)
                 return;
-            // Loading runs off the UI thread; picker changes must go back through
-            // BeginInvokeOnMainThread, while the empty-list alert is awaited directly from the
-            // background task.
+            // Loading runs off the UI thread; picker changes and the empty-list alert go back
+            // through BeginInvokeOnMainThread.
             Task.Run((async () =>
             {
                 this.locations = LocationRepository.GetAll();
@@ -127,7 +126,7 @@ namespace JalmeRio.Pages
                     }));
                 }
                 else
-                    await this.DisplayAlert("Geen Locaties", "Geen locaties gevonden, vermoedelijk is er een fout met synchroniseren ontstaan.", "Ok");
+                    Device.BeginInvokeOnMainThread(async () => await this.DisplayAlert("Geen Locaties", "Geen locaties gevonden, vermoedelijk is er een fout met synchroniseren ontstaan.", "Ok"));
             }));
         }
         #endregion
@@ -162,6 +161,8 @@ namespace JalmeRio.Pages
                     this.floorPicker.IsVisible = false;
                     this.imagePickerLabel.IsVisible = false;
                     this.imagePicker.IsVisible = false;
+                    // Clearing the plans of the earlier location hides the map button as well.
+                    this.imagePicker.Items.Clear();
                     this.DisplayAlert("Geen Verdiepingen", "Er zijn geen verdiepingen voor deze locatie, selecteer een andere locatie.", "Ok");
                 }
             }

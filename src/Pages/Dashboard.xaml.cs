@@ -122,12 +122,14 @@ namespace JalmeRio.Pages
         BarCode = ApiClient.LastAddedGlobal.BarCode,
         TekeningId = ApiClient.LastAddedGlobal.TekeningId
       };
+      // The question is asked once for a report, not again on every later appearance.
+      ApiClient.LastAddedGlobal = null;
 
       if (await DisplayAlert("Nieuwe melding, zelfde tekening?", "", "Ja", "Nee"))
       {
         Device.BeginInvokeOnMainThread(() =>
         {
-          var imageModel = ImageRepository.GetWithApiId(ApiClient.LastAddedGlobal.TekeningId);
+          var imageModel = ImageRepository.GetWithApiId(global.TekeningId);
           MapPage mapPage = new MapPage()
           {
             Global = global,

@@ -57,8 +57,10 @@ namespace JalmeRio.Pages
 
                 if (IsDigitsOnly)
                 {
-                    Models.Global control = GlobalRepository.GetControlePointWithFollowNumber(
-                        Convert.ToInt32(followNumber.Text), ApiClient.ChosenProject);
+                    // A number too long for an int, or digits of another script, is no follow
+                    // number and is not found.
+                    Models.Global control = int.TryParse(followNumber.Text, out var number) ? GlobalRepository.GetControlePointWithFollowNumber(
+                        number, ApiClient.ChosenProject) : null;
 
                     if (control != null)
                     {
@@ -69,9 +71,10 @@ namespace JalmeRio.Pages
                         Global.Section = Section.Inspection;
                         Global.InspectionType = InspectionType.WithoutBarcodeAndExistingPoint;
 
-                        // An ImageModel passed in by the caller is kept. The lookup runs only for
-                        // a positive TekeningId.
-                        if (ImageModel == null && Global.TekeningId > 0)
+                        // An ImageModel passed in by the caller, or from an earlier lookup, is kept
+                        // only when it is this point's drawing. The lookup runs only for a positive
+                        // TekeningId.
+                        if ((ImageModel == null || ImageModel.Api_Id != Global.TekeningId) && Global.TekeningId > 0)
                         {
                             ImageModel = ImageRepository.GetWithApiId(Global.TekeningId);
                         }

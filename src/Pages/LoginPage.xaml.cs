@@ -17,13 +17,15 @@ namespace JalmeRio.Pages
             InitializeComponent();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
-            // Fields are filled only when both values are stored.
-            if (Application.Current.Properties.ContainsKey("Username") && Application.Current.Properties.ContainsKey("Password"))
+            // Fields are filled only when both values are stored; the password is kept in the
+            // device's secure storage.
+            var storedPassword = await SecureStorage.GetAsync("Password");
+            if (Application.Current.Properties.ContainsKey("Username") && storedPassword != null)
             {
                 Username.Text = Application.Current.Properties["Username"].ToString();
-                Password.Text = Application.Current.Properties["Password"].ToString();
+                Password.Text = storedPassword;
             }
         }
 
@@ -48,6 +50,16 @@ namespace JalmeRio.Pages
             // disappears.
             if (syncPage != null) return;
 
+            // The page is made before the awaits below, so a second tap meanwhile is ignored; the
+            // failure paths clear it again.
+            syncPage = new SyncPage();
+            // Clearing the field when SyncPage disappears lets the user sign in again after
+            // returning to this screen.
+            syncPage.Disappearing += (sender2, e2) =>
+            {
+                syncPage = null;
+            };
+
             // Reachability is checked first so that no connection gets its own message rather than
             // the wrong-credentials one.
             var isAvailable = await ApiClient.IsConnectionAvailable();
@@ -59,22 +71,16 @@ namespace JalmeRio.Pages
                 // A null session means the server rejected these credentials.
                 if (BrireRoSession == null)
                 {
+                    syncPage = null;
                     await DisplayAlert("Inloggen", "Uw gebruikers gegevens zijn niet correct", "Ok");
                     return;
                 }
-
-                syncPage = new SyncPage();
-                // Clearing the field when SyncPage disappears lets the user sign in again after
-                // returning to this screen.
-                syncPage.Disappearing += (sender2, e2) =>
-                {
-                    syncPage = null;
-                };
 
                 await Navigation.PushAsync(syncPage);
             }
             else
             {
+                syncPage = null;
                 await DisplayAlert("Internet", "Er is geen verbinding naar de server mogelijk, controleer uw internet verbinding.", "Ok");
             }
         }

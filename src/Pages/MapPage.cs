@@ -78,7 +78,9 @@ namespace JalmeRio.Pages
                 return;
 
             IsAppeared = true;
-            Global.ImageModel_Id = ImageModel.Id;
+            // Without an ImageModel the guard below returns to the root.
+            if (ImageModel != null)
+                Global.ImageModel_Id = ImageModel.Id;
 
             // Barcode and LogbookName are captured once here. Next and Edit write them back onto
             // Global, including a Global that ChooseFrame later replaced with a stored record.
@@ -347,9 +349,9 @@ namespace JalmeRio.Pages
             Global.LogbookName = LogbookName;
             Global.IsEdited = true;
 
-            // The crosshair is read only when no point is stored yet, and never for existing-point
-            // inspections.
-            if (Global.Section == Section.Inspection && Global.InspectionType != InspectionType.WithoutBarcodeAndExistingPoint && Global.TekeningX <= 0 && Global.TekeningY <= 0)
+            // The crosshair is read only when no point is placed yet (either coordinate not above
+            // zero), and never for existing-point inspections.
+            if (Global.Section == Section.Inspection && Global.InspectionType != InspectionType.WithoutBarcodeAndExistingPoint && (Global.TekeningX <= 0 || Global.TekeningY <= 0))
             {
                 SaveCrosshairPosition();
             }
@@ -443,7 +445,7 @@ namespace JalmeRio.Pages
 
             Global.IsEdited = true;
 
-            if (Global.Section == Section.Inspection && Global.InspectionType != InspectionType.WithoutBarcodeAndExistingPoint && Global.TekeningX <= 0 && Global.TekeningY <= 0)
+            if (Global.Section == Section.Inspection && Global.InspectionType != InspectionType.WithoutBarcodeAndExistingPoint && (Global.TekeningX <= 0 || Global.TekeningY <= 0))
             {
                 SaveCrosshairPosition();
             }

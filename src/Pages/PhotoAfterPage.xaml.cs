@@ -111,19 +111,19 @@ namespace JalmeRio.Pages
             }
             GlobalRepository.InsertOrUpdateGlobal(Global);
 
+            // Only one ExtraInfoPage may exist at a time; it is made before the push is queued,
+            // so repeated taps return early, and clearing the field when it disappears lets the
+            // next "Volgende" tap push a fresh page.
+            extraInfoPage = new ExtraInfoPage { Global = this.Global };
+
+            // This creates loads of issues if not handled: possibility multiple instances.
+            extraInfoPage.Disappearing += (sender2, e2) =>
+            {
+                extraInfoPage = null;
+            };
+
             Device.BeginInvokeOnMainThread(async () =>
             {
-                // Only one ExtraInfoPage may exist at a time; clearing the field when it
-                // disappears lets the next "Volgende" tap push a fresh page, and until then
-                // repeated taps return early.
-                extraInfoPage = new ExtraInfoPage { Global = this.Global };
-
-                // This creates loads of issues if not handled: possibility multiple instances.
-                extraInfoPage.Disappearing += (sender2, e2) =>
-                {
-                    extraInfoPage = null;
-                };
-
                 await Navigation.PushAsync(extraInfoPage);
             });
         }
@@ -159,6 +159,7 @@ namespace JalmeRio.Pages
             // The photo is copied into the local "Cache" folder and rotated there, and only that
             // copy's path is stored in NaPath.
             DependencyService.Get<IFileHelper>().Copy(file.Path, newImagePath);
+            file.Dispose();
             DependencyService.Get<IImageRotationService>().Rotate(newImagePath, false);
 
             photoButton.Text = "Maak foto opnieuw";
@@ -177,8 +178,8 @@ namespace JalmeRio.Pages
         {
             await CrossMedia.Current.Initialize();
 
-            // Picking an existing photo is refused too when the device has no usable camera.
-            if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
+            // Picking an existing photo needs no camera, only a gallery.
+            if (!CrossMedia.Current.IsPickPhotoSupported)
             {
                 await DisplayAlert("Geen camera", "Er is geen camera gevonden", "Ok");
                 return;
@@ -195,6 +196,7 @@ namespace JalmeRio.Pages
                 return;
 
             DependencyService.Get<IFileHelper>().Copy(file.Path, newImagePath);
+            file.Dispose();
             DependencyService.Get<IImageRotationService>().Rotate(newImagePath, false);
 
             photoButton.Text = "Maak foto opnieuw";

@@ -57,8 +57,10 @@ namespace JalmeRio.Pages
 
             Global.IsEdited = true;
             // The id is copied before showCamera or showMediaPicker set VoorId to 0, so the
-            // previous-inspection option still finds the earlier photo after a new one was taken.
-            VoorIdPlaceholder = Global.VoorId;
+            // previous-inspection option still finds the earlier photo after a new one was taken,
+            // also when the page appears again.
+            if (Global.VoorId > 0)
+                VoorIdPlaceholder = Global.VoorId;
 
 			//Check if there is an existing photoPath, this can be retrieved from the global
 			if (!string.IsNullOrWhiteSpace(Global.VoorPath))
@@ -229,6 +231,7 @@ namespace JalmeRio.Pages
 
             //Copy to cache and rotate
             DependencyService.Get<IFileHelper>().Copy(file.Path, newImagePath);
+            file.Dispose();
             DependencyService.Get<IImageRotationService>().Rotate(newImagePath);
 
             photoButton.Text = "Maak foto opnieuw";
@@ -245,7 +248,8 @@ namespace JalmeRio.Pages
         {
             await CrossMedia.Current.Initialize();
 
-            if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
+            // Picking an existing photo needs no camera, only a gallery.
+            if (!CrossMedia.Current.IsPickPhotoSupported)
             {
                 await DisplayAlert("Geen camera", "Er is geen camera gevonden", "Ok");
                 return;
@@ -263,6 +267,7 @@ namespace JalmeRio.Pages
 
             //Copy to cache and rotate
             DependencyService.Get<IFileHelper>().Copy(file.Path, newImagePath);
+            file.Dispose();
             DependencyService.Get<IImageRotationService>().Rotate(newImagePath);
 
             photoButton.Text = "Maak foto opnieuw";
@@ -289,6 +294,8 @@ namespace JalmeRio.Pages
                         photoImage.Source = image;
                     });
                     Global.VoorPath = image;
+                    // The id goes back too, so the send reads this stored photo by its id.
+                    Global.VoorId = VoorIdPlaceholder;
                 }
                 else
                 {
@@ -306,6 +313,7 @@ namespace JalmeRio.Pages
                                 photoImage.Source = absolutePath;
                             });
                             Global.VoorPath = absolutePath;
+                            Global.VoorId = VoorIdPlaceholder;
                         }
                     }
                     else

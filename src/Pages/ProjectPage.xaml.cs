@@ -25,6 +25,12 @@ namespace JalmeRio.Pages {
 
 			ApiClient.LastAddedGlobal = null;
 
+			// Returning from the dashboard fires OnAppearing again; filled pickers and their handlers
+			// are kept with the choices made.
+			if (projectPicker.Items.Count > 0) {
+				return;
+			}
+
 			var projectDict = new Dictionary<int, string>();
 			var responsibleDict = new Dictionary<int, string>();
 
@@ -73,9 +79,9 @@ namespace JalmeRio.Pages {
 
 				var tempPickerValue = projectPicker.Items[projectPicker.SelectedIndex].ToString();
 
-				// The picker holds only names, so the id is found by matching the name back in the
-				// dictionary.
-				var tempNumber = projectDict.FirstOrDefault(x => x.Value == tempPickerValue).Key;
+				// The picker items follow the dictionary's order, so the id is found at the same index
+				// even when two projects share a name.
+				var tempNumber = projectDict.Keys.ElementAt(projectPicker.SelectedIndex);
 
 				ApiClient.ChosenProjectNumber = tempNumber;
 				ApiClient.ChosenProject = tempPickerValue;
@@ -131,7 +137,7 @@ namespace JalmeRio.Pages {
 
 				var tempPickerValue = responsiblePicker.Items[responsiblePicker.SelectedIndex].ToString();
 
-				var tempNumber = responsibleDict.FirstOrDefault(x => x.Value == tempPickerValue).Key;
+				var tempNumber = responsibleDict.Keys.ElementAt(responsiblePicker.SelectedIndex);
 
 				ApiClient.ChosenResponsible = tempPickerValue;
 				ApiClient.ChosenResponsibleNumber = tempNumber;
@@ -146,6 +152,12 @@ namespace JalmeRio.Pages {
 			if (dashboard != null) {
 				return;
 			}
+
+			// Set before the awaits below, so a second tap meanwhile is ignored.
+			dashboard = new Dashboard();
+			dashboard.Disappearing += (sender2, e2) => {
+				dashboard = null;
+			};
 
 			// For a project that needs a ticket, blank or whitespace text stops navigation.
 			// Otherwise only non-blank text is stored, and an earlier TicketNumber is left as it
@@ -179,34 +191,36 @@ namespace JalmeRio.Pages {
 
 					App.Database.Connection.BeginTransaction();
 
-					foreach (var controle in globals) {
+					try {
+						foreach (var controle in globals) {
 
-						// Only ids above 0 with no local photo are fetched. VoorId 42 is saved as
-						// "42_before_" plus a 14-digit local timestamp and ".jpg".
-						if ((controle.VoorId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.VoorId)))) {
-							var before = controle.VoorId.ToString() + "_before_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
-							await ImageService.SaveAndGetPhotoById(controle.VoorId, before);
-						}
+							// Only ids above 0 with no local photo are fetched. VoorId 42 is saved as
+							// "42_before_" plus a 14-digit local timestamp and ".jpg".
+							if ((controle.VoorId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.VoorId)))) {
+								var before = controle.VoorId.ToString() + "_before_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
+								await ImageService.SaveAndGetPhotoById(controle.VoorId, before);
+							}
 
-						if ((controle.AfterId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.AfterId)))) {
-							var after = controle.AfterId.ToString() + "_after_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
-							await ImageService.SaveAndGetPhotoById(controle.AfterId, after);
-						}
+							if ((controle.AfterId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.AfterId)))) {
+								var after = controle.AfterId.ToString() + "_after_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
+								await ImageService.SaveAndGetPhotoById(controle.AfterId, after);
+							}
 
-						if ((controle.EditedTekeningId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.EditedTekeningId)))) {
-							var edited = controle.EditedTekeningId.ToString() + "_edited_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
-							await ImageService.SaveAndGetPhotoById(controle.EditedTekeningId, edited);
+							if ((controle.EditedTekeningId > 0 && String.IsNullOrWhiteSpace(ImageService.GetPhotoById(controle.EditedTekeningId)))) {
+								var edited = controle.EditedTekeningId.ToString() + "_edited_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
+								await ImageService.SaveAndGetPhotoById(controle.EditedTekeningId, edited);
+							}
 						}
+					}
+					catch (Exception) {
+						// A download that fails (the connection is lost) ends the photo sync; the
+						// photos fetched so far are kept and the user goes on to the dashboard.
 					}
 
 					App.Database.Connection.Commit();
 				}
 			}
 
-			dashboard = new Dashboard();
-			dashboard.Disappearing += (sender2, e2) => {
-				dashboard = null;
-			};
 			await Navigation.PushAsync(dashboard);
 		}
 	}

@@ -61,13 +61,19 @@ namespace JalmeRio.Pages
 
 		void Next_Clicked(System.Object sender, System.EventArgs e)
 		{
+            // One before-photo page at a time: it is made before the push is queued, so repeated
+            // taps return early until it disappears.
+            if (photoBeforePage != null)
+            {
+                return;
+            }
+            photoBeforePage = new PhotoBeforePage
+            {
+                Global = Global,
+            };
+            photoBeforePage.Disappearing += (sender2, e2) => { photoBeforePage = null; };
             Device.BeginInvokeOnMainThread(async () =>
             {
-                photoBeforePage = new PhotoBeforePage
-                {
-                    Global = Global,
-                };
-                photoBeforePage.Disappearing += (sender2, e2) => { photoBeforePage = null; };
                 await Navigation.PushAsync(photoBeforePage);
             });
         }

@@ -317,9 +317,9 @@ namespace JalmeRio.Pages
                             // current logbook is kept.
                             if (action != null)
                             {
-                                // Takes the first logbook whose name contains the chosen text,
-                                // ignoring case and surrounding spaces.
-                                var logbook = LogBooks.Find(x => x.Name.ToLower().Trim().Contains(action.ToLower().Trim()));
+                                // Takes the logbook whose name is the chosen text, ignoring case and
+                                // surrounding spaces.
+                                var logbook = LogBooks.Find(x => x.Name.ToLower().Trim() == action.ToLower().Trim());
                                 if (logbook != null)
                                 {
                                     Global.Type = logbook.Code;

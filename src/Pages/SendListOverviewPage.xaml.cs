@@ -67,6 +67,8 @@ namespace JalmeRio.Pages {
 					ItemList.ItemsSource = notReadyItems;
 				}
 
+				// Removed first, so the handler is subscribed once however often the page appears.
+				ItemList.ItemTapped -= ItemList_ItemSelected;
 				ItemList.ItemTapped += ItemList_ItemSelected;
 			});
 		}

@@ -67,13 +67,14 @@ namespace JalmeRio.Pages
             if (projectPage != null)
                 return;
 
+            // Made before the push is queued, so a second tap meanwhile returns above.
+            projectPage = new ProjectPage();
+            projectPage.Disappearing += (sender2, e2) => {
+                projectPage = null;
+            };
+
             Device.BeginInvokeOnMainThread(async () =>
             {
-
-                projectPage = new ProjectPage();
-                projectPage.Disappearing += (sender2, e2) => {
-                    projectPage = null;
-                };
 
                 await Navigation.PushAsync(projectPage);
             });

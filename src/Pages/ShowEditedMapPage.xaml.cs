@@ -14,6 +14,8 @@ namespace JalmeRio.Pages {
         
         private global::JalmeRio.Pages.ChooseStatusPage chooseStatusPage;
         
+        private bool offlineStatusShown;
+        
         public ShowEditedMapPage() {
             this.InitializeComponent();
         }
@@ -74,9 +76,10 @@ namespace JalmeRio.Pages {
                                 });
                             }
                         }
-                        else {
+                        else if (this.offlineStatusShown != true) {
                             // Without a network the user is sent on to choosing a status rather
-                            // than left on an empty image.
+                            // than left on an empty image, once; coming back from there stays here.
+                            this.offlineStatusShown = true;
                             await this.DisplayAlert("Geen netwerk", "De afbeelding kon niet geladen worden, omdat er geen netwerkverbinding is.", "Ok");
                             this.chooseStatusPage = new global::JalmeRio.Pages.ChooseStatusPage() {
                                     Global = Global};

@@ -295,6 +295,8 @@ namespace JalmeRio.Pages {
                                 DisplayAlert("Geen Projecten of verantwoordelijken", "Er zijn geen projecten/verantwoordelijken gevonden voor de volgende stap.", "Ok");
                                 tryAgain.IsVisible = true;
                             });
+                            // The success message and Next are left out; Try again starts over.
+                            return;
                         }
                         else
                         {

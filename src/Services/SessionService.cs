@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using JalmeRio.Helpers;
+using Xamarin.Essentials;
 
 namespace JalmeRio.Services
 {
@@ -49,10 +50,10 @@ namespace JalmeRio.Services
                     if (Application.Current.Properties.ContainsKey("Password"))
                     {
                         Application.Current.Properties.Remove("Password");
-                        Application.Current.Properties.Add("Password", password);
+                        await SecureStorage.SetAsync("Password", password);
                     }
                     else {
-                        Application.Current.Properties.Add("Password", password);
+                        await SecureStorage.SetAsync("Password", password);
                     }
 
                     if (!username.Equals(Application.Current.Properties["Username"].ToString())){
@@ -66,7 +67,7 @@ namespace JalmeRio.Services
                             Application.Current.Properties.Remove("Password");
                         }
 
-                        Application.Current.Properties.Add("Password", password);
+                        await SecureStorage.SetAsync("Password", password);
                     }
                 }
                 else {
@@ -77,7 +78,7 @@ namespace JalmeRio.Services
                         Application.Current.Properties.Remove("Password");
                     }
 
-                    Application.Current.Properties.Add("Password", password);
+                    await SecureStorage.SetAsync("Password", password);
                 }
 
                 await Application.Current.SavePropertiesAsync();

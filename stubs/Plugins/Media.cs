@@ -1,6 +1,7 @@
 // Stand-in for Plugin.Media (camera and gallery). The device has a camera; the picture it gives
 // is the one the phone's user holds up (`photo FILE` on the stand-in phone), once. With none,
 // the camera and the gallery give null, as a cancel does.
+using System;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 
@@ -14,17 +15,21 @@ namespace Plugin.Media.Abstractions
         public bool SaveMetaData { get; set; }
     }
 
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path) { Path = path; }
 
         public string Path { get; }
+
+        /// <summary>The picture is the user's own file; nothing is held open for it.</summary>
+        public void Dispose() { }
     }
 
     public interface IMedia
     {
         bool IsCameraAvailable { get; }
         bool IsTakePhotoSupported { get; }
+        bool IsPickPhotoSupported { get; }
         Task<bool> Initialize();
         Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options);
         Task<MediaFile> PickPhotoAsync();
@@ -45,6 +50,7 @@ namespace Plugin.Media
 
         public bool IsCameraAvailable => true;
         public bool IsTakePhotoSupported => true;
+        public bool IsPickPhotoSupported => true;
 
         public Task<bool> Initialize() => Task.FromResult(true);
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace JalmeRio.Tests
@@ -29,6 +30,20 @@ namespace JalmeRio.Tests
             Assert.True((int)sent["voorid"] > 9004 && (int)sent["naid"] > 9004);
             using var db = Database.Open(appData);
             Assert.Empty(db.Query<Models.Global>("SELECT * FROM Global WHERE IsEdited = 1"));
+        }
+
+        [Fact]
+        public void The_chosen_logbook_is_taken_even_when_an_earlier_one_holds_its_name()
+        {
+            var dataFile = Database.ServerDataWith(data => data["barcodes"]["BR0001"]["Logboeken"].AsArray()
+                .Insert(0, new JsonObject { ["Code"] = "BX", ["Naam"] = "Brandwerende doorvoeringen kabels" }));
+            using var server = new Server(dataFile);
+            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, Steps.ToDashboard().Then(
+                "tap Melden met QR/Barcode", "tap Melden zonder tekening", "type barcodeLabel BR0001", "enter barcodeLabel",
+                "answer Brandwerende doorvoeringen"));
+            Assert.Contains("[Brandwerende doorvoeringen kabels] [Brandwerende doorvoeringen]", screens.After("enter barcodeLabel"));
+            Assert.DoesNotContain("kabels", screens.Last());
+            Assert.Contains("Brandwerende doorvoeringen", screens.Last());
         }
 
         [Fact]

@@ -44,5 +44,20 @@ namespace JalmeRio.Tests
             Assert.Contains("/projectimages/9004_edited_", screens.After("tap Aanpassen"));
             Assert.StartsWith("== EditImagePage", screens.After("tap Aanpassen"));
         }
+
+        [Fact]
+        public void Offline_without_the_edited_map_the_status_is_chosen_and_back_stays_on_the_page()
+        {
+            using var server = new Server();
+            var steps = Steps.ToDashboard().Then(
+                "tap followNumberButton", "type followNumber 2", "tap Bekijken", "tap saveButton", "tap saveButton",
+                "photo " + Harness.Data("photo.jpg"), "tap photoButton", "answer Maak een nieuwe foto").Cast<object>()
+                .Append((System.Action)server.Stop).Concat(new[] { "tap sendButton", "answer Ok", "tap Terug" }).ToArray();
+            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, steps);
+            Assert.Contains("-- alert \"Geen netwerk\"", screens.After("tap sendButton"));
+            Assert.StartsWith("== ChooseStatusPage", screens.After("answer Ok"));
+            Assert.StartsWith("== ShowEditedMapPage", screens.Last());
+            Assert.DoesNotContain("-- alert", screens.Last());
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace JalmeRio.Tests
@@ -38,6 +40,18 @@ namespace JalmeRio.Tests
         }
 
         [Fact]
+        public void A_location_without_floors_leaves_no_map_to_open()
+        {
+            var dataFile = Database.ServerDataWith(data => data["locations"].AsArray().Add(new JsonObject { ["Id"] = 3, ["Naam"] = "Leeg gebouw", ["Verdiepingen"] = new JsonArray() }));
+            using var server = new Server(dataFile);
+            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, Steps.ToDashboard().Then(
+                "tap Melden via tekening", "tap Nieuwe melding", "pick locationPicker 2", "answer Ok"));
+            Assert.Contains("mapButton", screens.After("tap Nieuwe melding"));
+            Assert.Contains("-- alert \"Geen Verdiepingen\"", screens.After("pick locationPicker 2"));
+            Assert.DoesNotContain("mapButton", screens.Last());
+        }
+
+        [Fact]
         public void The_status_markers_show_and_hide_and_a_tap_opens_one_point_or_asks_among_several()
         {
             using var server = new Server();
@@ -71,16 +85,29 @@ namespace JalmeRio.Tests
         [Fact]
         public void A_follow_number_opens_its_point_and_the_inspection_updates_the_servers_copy()
         {
-            using var server = new Server();
-            var screens = Harness.RunPhone(Harness.NewAppData(), server.Address, Steps.ToDashboard().Then(
+            // Point 3 lies on the first floor's map.
+            using var server = new Server(Database.ServerDataWith(data => data["controls"]["5003"]["tekid"] = 102));
+            var appData = Harness.NewAppData();
+            (int Stored, int Map) mapOfPoint3 = default;
+            Action readMapOfPoint3 = () =>
+            {
+                using var db = Database.Open(appData);
+                mapOfPoint3 = (db.ExecuteScalar<int>("SELECT ImageModel_Id FROM Global WHERE Api_Id = 5003"), db.ExecuteScalar<int>("SELECT Id FROM ImageModel WHERE Api_Id = 102"));
+            };
+            var screens = Harness.RunPhone(appData, server.Address, Steps.ToDashboard().Then(
                 "tap followNumberButton", "tap Bekijken", "answer Ok", "type followNumber 77", "tap Bekijken", "answer Ok",
-                "type followNumber 3", "tap Bekijken", "tap saveButton", "tap saveButton",
+                "type followNumber 12345678901", "tap Bekijken", "answer Ok", "type followNumber 1", "tap Bekijken", "tap Terug",
+                "type followNumber 3", "tap Bekijken").Cast<object>().Append(readMapOfPoint3).Concat(new[] { "tap saveButton", "tap saveButton",
                 "photo " + Photo, "tap photoButton", "answer Maak een nieuwe foto", "tap sendButton",
                 "pick statusPicker 2", "tap nextButton", "photo " + Photo, "tap photoButton", "answer Maak een nieuwe foto", "tap sendButton",
-                "type opmerking Opnieuw gecontroleerd", "tap Verstuur", "wait Verstuurd", "answer Ok"));
+                "type opmerking Opnieuw gecontroleerd", "tap Verstuur", "wait Verstuurd", "answer Ok" }).ToArray());
             Assert.Contains("-- alert \"Geen volgnummer\"", screens.After("tap Bekijken"));
             Assert.Contains("-- alert \"Volgnummer niet gevonden\"", screens.After("tap Bekijken", 2));
-            var map = screens.After("tap Bekijken", 3);
+            Assert.Contains("-- alert \"Volgnummer niet gevonden\"", screens.After("tap Bekijken", 3));
+            Assert.Contains("/101.jpg", screens.After("tap Bekijken", 4));
+            var map = screens.After("tap Bekijken", 5);
+            Assert.Contains("/102.jpg", map);
+            Assert.Equal(mapOfPoint3.Map, mapOfPoint3.Stored);
             Assert.Contains("Marker 3 (Blue)", map);
             Assert.DoesNotContain("showStatusButton", map);
 

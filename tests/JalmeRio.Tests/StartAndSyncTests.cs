@@ -28,9 +28,13 @@ namespace JalmeRio.Tests
             var stored = JsonNode.Parse(File.ReadAllText(Path.Combine(appData, "PropertyStore.forms")));
             Assert.Equal("inspecteur", stored["Username"].ToString());
             Assert.False(string.IsNullOrEmpty(stored["AuthToken"].ToString()));
+            // The password is kept in the device's secure storage, not with the plain properties.
+            Assert.Null(stored["Password"]);
 
             // Started again, the phone fills in the stored name and password.
-            Assert.Contains("Entry Username: \"inspecteur\"", Harness.RunPhone(appData, server.Address, "back")[0]);
+            var again = Harness.RunPhone(appData, server.Address, "back")[0];
+            Assert.Contains("Entry Username: \"inspecteur\"", again);
+            Assert.Contains("Entry Password: \"geheim\"", again);
         }
 
         [Fact]
@@ -50,6 +54,9 @@ namespace JalmeRio.Tests
         {
             using var server = new Server();
             var appData = Harness.NewAppData();
+            // A map already in the cache folder is taken from there.
+            Directory.CreateDirectory(Path.Combine(appData, "Cache"));
+            File.Copy(Path.Combine(Path.GetDirectoryName(Harness.Dll("Server")), "data", "map101.jpg"), Path.Combine(appData, "Cache", "101.jpg"));
             var screens = Harness.RunPhone(appData, server.Address, Steps.Login().Then(Steps.FullSync));
             var done = screens.First(s => s.Contains("Synchronisatie voltooid!"));
             Assert.Contains("Gevonden Plattegronden: 3", done);
@@ -74,6 +81,12 @@ namespace JalmeRio.Tests
             Assert.Contains("FOUT: Geen projecten of verantwoordelijken gevonden!", screens[screens.Count - 2]);
             Assert.DoesNotContain("nextButton", screens[screens.Count - 2]);
             Assert.Contains("Picker syncPicker", screens.Last());
+
+            // Synchronising one location stops there as well.
+            screens = Harness.RunPhone(Harness.NewAppData(), server.Address, Steps.Login().Then(
+                "pick syncPicker 2", "tap syncPickerButton", "pick locationPicker 1", "tap locationPickedButton", "wait Geen Projecten", "answer Ok"));
+            Assert.DoesNotContain("nextButton", screens.Last());
+            Assert.DoesNotContain("succesvol", screens.Last());
         }
 
         [Fact]
@@ -98,9 +111,11 @@ namespace JalmeRio.Tests
             var appData = Harness.NewAppData();
             var screens = Harness.RunPhone(appData, server.Address, Steps.Login().Then(Steps.FullSync).Then(
                 "pick projectPicker 2", "pick responsiblePicker 1", "tap nextButton", "answer Ok",
-                "type ticketentry 4711", "tap nextButton", "answer Ja", "wait Dashboard"));
-            Assert.Contains("-- alert \"Geen Servicenummer opgegeven\"", screens[screens.Count - 6]);
-            Assert.Contains("Button followNumberButton", screens.Last());
+                "type ticketentry 4711", "tap nextButton", "answer Ja", "wait Dashboard", "back"));
+            Assert.Contains("-- alert \"Geen Servicenummer opgegeven\"", screens.After("tap nextButton", 2));
+            Assert.Contains("Button followNumberButton", screens.After("wait Dashboard"));
+            // Back on the project page, the choices stand as they were.
+            Assert.Contains("0=Selecteer een project | 1=Ziekenhuis Noord | 2=Kantoor Zuid; chosen 2=Kantoor Zuid", screens.Last());
             using var db = Database.Open(appData);
             // Kantoor Zuid has no control points; the photos are those of its points only.
             Assert.Empty(db.Query<Models.ProjectImage>("SELECT * FROM ProjectImage"));
