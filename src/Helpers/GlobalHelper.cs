@@ -48,7 +48,7 @@ namespace JalmeRio.Helpers
             {
                 switch (global.Section)
                 {
-                    case Section.Add:
+                    case Section.ReportWithBarCode:
                         //in this case, the after image and responsible don't need to be valid
                         //but the rest always has to be true
                         if (!string.IsNullOrWhiteSpace(global.BarCode) && !string.IsNullOrWhiteSpace(global.LogbookName) && !string.IsNullOrWhiteSpace(global.Type))

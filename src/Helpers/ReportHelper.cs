@@ -56,11 +56,11 @@ namespace JalmeRio.Helpers
             // Model must be a Global; another type throws here.
             var global = (Global)selectedReport.Model;
             var success = false;
-            // Add and WithBarcode and new-point inspections all go through SendAddNew; only
+            // Barcode reports, WithBarcode and new-point inspections all go through SendAddNew; only
             // existing-point inspections update a reparation.
             switch (global.Section)
             {
-                case Section.Add:
+                case Section.ReportWithBarCode:
                     success = await AddService.SendAddNew(global);
                     break;
                 default:

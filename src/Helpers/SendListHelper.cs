@@ -8,13 +8,13 @@ namespace JalmeRio.Helpers
     public class SendListHelper
     {
         /// <summary>
-        /// Section Add always returns the barcode label whatever the InspectionType.
+        /// Section ReportWithBarCode always returns the barcode label whatever the InspectionType.
         /// </summary>
         public static string GetSectionName(Global global)
         {
             switch (global.Section)
             {
-                case Section.Add: return "Melden met QR/Barcode";
+                case Section.ReportWithBarCode: return "Melden met QR/Barcode";
                 default:
                     switch (global.InspectionType)
                     {

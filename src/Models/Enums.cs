@@ -1,16 +1,12 @@
 namespace JalmeRio.Models
 {
     /// <summary>
-    /// The part of the app a report belongs to; 0 is unset. The barcode report is one section
-    /// that the pages know under several names.
+    /// The part of the app a report belongs to; 0 is unset.
     /// </summary>
     public enum Section
     {
         Undefined = 0,
-        Add = 1,
-        ReportWithBarCode = Add,
-        WorkOrder = Add,
-        Home = Add,
+        ReportWithBarCode = 1,
         Inspection = 2
     }
 
@@ -23,8 +19,7 @@ namespace JalmeRio.Models
         WithBarcode = 1,
         WithoutBarcodeAndNewPoint = 2,
         WithoutBarcodeAndExistingPoint = 3,
-        WithBarcodeAndNewPoint = 4,
-        WithBarcodeNewPoint = WithBarcodeAndNewPoint
+        WithBarcodeAndNewPoint = 4
     }
 
     /// <summary>

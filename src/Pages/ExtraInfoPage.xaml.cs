@@ -54,7 +54,7 @@ namespace JalmeRio.Pages
             var result = false;
             if (await ApiClient.IsConnectionAvailable())
             {
-                if (Global.Section == Section.Home)
+                if (Global.Section == Section.ReportWithBarCode)
                 {
                     result = await AddService.SendAddNew(Global);
                 }

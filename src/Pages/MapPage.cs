@@ -100,7 +100,7 @@ namespace JalmeRio.Pages
                 switch (Global.InspectionType)
                 {
                     case InspectionType.WithBarcode:
-                    case InspectionType.WithBarcodeNewPoint:
+                    case InspectionType.WithBarcodeAndNewPoint:
                         // A point counts as placed only when both TekeningX and TekeningY are
                         // above zero. A point with one coordinate at 0 is treated as not placed.
                         if (Global.TekeningX > 0 && Global.TekeningY > 0)
@@ -132,7 +132,7 @@ namespace JalmeRio.Pages
                 realSize = DependencyService.Get<IImageSizeCalculator>().GetRealImageSize(path);
 
                 if (Global.InspectionType == InspectionType.WithoutBarcodeAndNewPoint || 
-                    Global.InspectionType == InspectionType.WithBarcodeNewPoint ||
+                    Global.InspectionType == InspectionType.WithBarcodeAndNewPoint ||
                     (Global.InspectionType == InspectionType.WithBarcode && !(Global.TekeningX > 0 && Global.TekeningY > 0)))
                 {
                     Device.BeginInvokeOnMainThread(() =>
@@ -456,7 +456,7 @@ namespace JalmeRio.Pages
 
                 // The type is switched after the save above, so the stored record keeps the
                 // earlier type until it is saved again.
-                if (Global.InspectionType == InspectionType.WithBarcodeNewPoint || Global.InspectionType == InspectionType.WithoutBarcodeAndExistingPoint)
+                if (Global.InspectionType == InspectionType.WithBarcodeAndNewPoint || Global.InspectionType == InspectionType.WithoutBarcodeAndExistingPoint)
                 {
                     Global.InspectionType = InspectionType.WithoutBarcodeAndExistingPoint;
                     

@@ -114,7 +114,7 @@ namespace JalmeRio.Pages
             }
             // Marks the record as edited before any of the branches below navigate away.
             Global.IsEdited = true;
-            if (Global.Section == Section.WorkOrder)
+            if (Global.Section == Section.ReportWithBarCode)
             {
                 photoBeforePage = new PhotoBeforePage()
                 {
