@@ -43,9 +43,9 @@ namespace JalmeRio.Api
         public static Global LastAddedGlobal { get; set; }
 
         /// <summary>
-        /// Builds the JSON client once and reuses it. A handler from DependencyService is used when
-        /// one is registered; otherwise a default handler is used. Base address and headers are set
-        /// only on first creation.
+        /// Builds the JSON client once and reuses it. The client from DependencyService is used when
+        /// it gives one; otherwise a client with a default handler is made. Base address and
+        /// headers are set only on first creation.
         /// </summary>
         public static System.Net.Http.HttpClient Instance
         {
@@ -53,10 +53,10 @@ namespace JalmeRio.Api
             {
                 if (client == null)
                 {
-                    var handler = DependencyService.Get<ICallaTraHTTPClient>().HttpClient();
+                    var platformClient = DependencyService.Get<ICallaTraHTTPClient>().HttpClient();
 
-                    if (handler != null) { 
-                        client = handler;
+                    if (platformClient != null) { 
+                        client = platformClient;
                     }
                     else
                     {
@@ -196,23 +196,20 @@ namespace JalmeRio.Api
             System.Net.Http.MultipartFormDataContent content = new System.Net.Http.MultipartFormDataContent();
 
 
-            foreach (var d in new List<object> { data })
+            foreach (PropertyInfo p in data.GetType().GetProperties())
             {
-                foreach (PropertyInfo p in d.GetType().GetProperties().ToArray())
-                {
 
-                    if (p.GetValue(d) != null)
+                if (p.GetValue(data) != null)
+                {
+                    if (p.PropertyType == typeof(byte[]))
                     {
-                        if (p.PropertyType == typeof(byte[]))
-                        {
-                            var stream = new MemoryStream((byte[])p.GetValue(d));
-                            var streamContent = new System.Net.Http.StreamContent(stream);
-                            content.Add(streamContent, p.Name, "image.jpg");
-                        }
-                        else
-                        {
-                            content.Add(new System.Net.Http.StringContent(p.GetValue(d).ToString()), p.Name);
-                        }
+                        var stream = new MemoryStream((byte[])p.GetValue(data));
+                        var streamContent = new System.Net.Http.StreamContent(stream);
+                        content.Add(streamContent, p.Name, "image.jpg");
+                    }
+                    else
+                    {
+                        content.Add(new System.Net.Http.StringContent(p.GetValue(data).ToString()), p.Name);
                     }
                 }
             }
@@ -352,22 +349,22 @@ namespace JalmeRio.Api
             else if (response.IsSuccessStatusCode)
             {
 
-                var icon = await response.Content.ReadAsByteArrayAsync();
+                var imageBytes = await response.Content.ReadAsByteArrayAsync();
                 response.Dispose();
 
-                if (icon != null && icon.Length > 0)
+                if (imageBytes != null && imageBytes.Length > 0)
                 {
                     // ReplaceExisting overwrites any file of the same name.
                     var file = await cacheFolder.CreateFileAsync(filename, CreationCollisionOption.ReplaceExisting);
 
                     using var fileStream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite);
 
-                    await fileStream.WriteAsync(icon, 0, icon.Count());
+                    await fileStream.WriteAsync(imageBytes, 0, imageBytes.Count());
 
                     localPath = cacheFolder.Path + "/" + filename;
 
                     fileStream.Dispose();
-                    icon = null;
+                    imageBytes = null;
 
 
                     // Rotation runs on the main thread and hands its result back through tcs, with
