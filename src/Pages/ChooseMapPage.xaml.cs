@@ -106,28 +106,28 @@ namespace JalmeRio.Pages
                 return;
             // Loading runs off the UI thread; picker changes and the empty-list alert go back
             // through BeginInvokeOnMainThread.
-            Task.Run((async () =>
+            Task.Run(async () =>
             {
                 this.locations = LocationRepository.GetAll();
 
-                if (Enumerable.Any<LocationModel>(this.locations))
+                if (this.locations.Any())
                 {
-                    Device.BeginInvokeOnMainThread((Action) (() =>
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        this.locations.ForEach((Action<LocationModel>) (x => this.locationPicker.Items.Add(x.Name)));
+                        this.locations.ForEach(x => this.locationPicker.Items.Add(x.Name));
 
-                        if (!Enumerable.Any<LocationModel>(this.locations))
+                        if (!this.locations.Any())
                             return;
                         this.selectedLocation = this.locations[0];
                         // Setting SelectedItem raises SelectedIndexChanged, which loads the floors
                         // of the first location, and that in turn cascades to the plans of its
                         // first floor.
-                        this.locationPicker.SelectedItem = (object) this.locationPicker.Items[0];
-                    }));
+                        this.locationPicker.SelectedItem = this.locationPicker.Items[0];
+                    });
                 }
                 else
                     Device.BeginInvokeOnMainThread(async () => await this.DisplayAlert("Geen Locaties", "Geen locaties gevonden, vermoedelijk is er een fout met synchroniseren ontstaan.", "Ok"));
-            }));
+            });
         }
         #endregion
         #region Methods
@@ -143,7 +143,7 @@ namespace JalmeRio.Pages
                 // Floors are looked up by the location's Api_Id, while plans are looked up by the
                 // floor's Id.
                 this.floors = FloorRepository.GetAllWithLocation(selectedLocation.Api_Id);
-                if (Enumerable.Any<FloorModel>(this.floors))
+                if (this.floors.Any())
                 {
                     this.floorPickerLabel.IsVisible = true;
                     this.floorPicker.IsVisible = true;
@@ -153,7 +153,7 @@ namespace JalmeRio.Pages
                     this.selectedFloor = this.floors[0];
                     // Selecting the first floor here raises the floor picker's
                     // SelectedIndexChanged, which fills the plan picker in turn.
-                    this.floorPicker.SelectedItem = (object) this.floorPicker.Items[0];
+                    this.floorPicker.SelectedItem = this.floorPicker.Items[0];
                 }
                 else
                 {
@@ -175,7 +175,7 @@ namespace JalmeRio.Pages
             // until a plan is selected below.
             this.imagePicker.Items.Clear();
             this.images = ImageRepository.GetAllWithFloor(this.selectedFloor.Id);
-            if (Enumerable.Any<ImageModel>(this.images))
+            if (this.images.Any())
             {
                 this.imagePickerLabel.IsVisible = true;
                 this.imagePicker.IsVisible = true;
@@ -183,7 +183,7 @@ namespace JalmeRio.Pages
                     this.imagePicker.Items.Add(image.Name);
 
                 this.selectedImage = this.images[0];
-                this.imagePicker.SelectedItem = (object) this.imagePicker.Items[0];
+                this.imagePicker.SelectedItem = this.imagePicker.Items[0];
             }
             else
             {

@@ -174,7 +174,7 @@ namespace JalmeRio.Pages
 
                     await Navigation.PushAsync(extraInfoPage);
                 });
-#pragma warning disable 4014
+#pragma warning restore 4014
                 return;
             }
 
@@ -197,7 +197,7 @@ namespace JalmeRio.Pages
 
                 await Navigation.PushAsync(chooseStatusPage);
             });
-#pragma warning disable 4014
+#pragma warning restore 4014
         }
 
 

@@ -388,13 +388,13 @@ namespace JalmeRio.Pages
 
         /// <summary>
         /// Values of zero or below are stored as 0, which the position check in send_Clicked treats
-        /// as "no position". The (int) cast keeps only the whole-number part.
+        /// as "no position".
         /// </summary>
         private void SetBarcodeResultInGlobal(Barcode barcode)
         {
             if (barcode.MapX > 0)
             {
-                Global.TekeningX = (int)barcode.MapX;
+                Global.TekeningX = barcode.MapX;
             }
             else
             {
@@ -403,7 +403,7 @@ namespace JalmeRio.Pages
 
             if (barcode.MapY > 0)
             {
-                Global.TekeningY = (int)barcode.MapY;
+                Global.TekeningY = barcode.MapY;
             }
             else
             {
@@ -412,7 +412,7 @@ namespace JalmeRio.Pages
 
             if (barcode.MapId > 0)
             {
-                Global.TekeningId = (int)barcode.MapId;
+                Global.TekeningId = barcode.MapId;
             }
             else
             {

@@ -27,9 +27,9 @@ namespace JalmeRio.Pages {
         /// online. Nothing loads when EditedTekeningId is zero or less.
         /// </summary>
         protected async override void OnAppearing() {
-            if ((this.Global.EditedTekeningId > 0)) {
+            if (this.Global.EditedTekeningId > 0) {
                 string photo = global::JalmeRio.Services.ImageService.GetPhotoById(this.Global.EditedTekeningId);
-                if ((string.IsNullOrWhiteSpace(photo) != true)) {
+                if (!string.IsNullOrWhiteSpace(photo)) {
                     // Keeping the path in Global lets EditImage_Clicked and the pages pushed from
                     // here, which share this Global, reach the same file.
                     this.Global.EditedImagePath = photo;
@@ -38,24 +38,24 @@ namespace JalmeRio.Pages {
                     });
                 }
                 else {
-                    if ((string.IsNullOrWhiteSpace(this.Global.EditedImagePath) != true)) {
+                    if (!string.IsNullOrWhiteSpace(this.Global.EditedImagePath)) {
                         global::Xamarin.Forms.Device.BeginInvokeOnMainThread(delegate {
                             this.editedImage.Source = this.Global.EditedImagePath;
                         });
                     }
                     else {
-                        if ((await global::JalmeRio.Api.ApiClient.IsConnectionAvailable() == true)) {
-                            if ((this.Global.EditedTekeningId > 0)) {
+                        if (await global::JalmeRio.Api.ApiClient.IsConnectionAvailable()) {
+                            if (this.Global.EditedTekeningId > 0) {
                                 // For id 42 this gives "42_edited_" plus a 14-digit timestamp to
                                 // the second and ".jpg", so repeated downloads get different
                                 // names.
-                                string file = (Global.EditedTekeningId.ToString() + ("_edited_" + (DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg")));
+                                string file = Global.EditedTekeningId.ToString() + "_edited_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
                                 string path = await global::JalmeRio.Services.ImageService.SaveAndGetPhotoById(this.Global.EditedTekeningId, file);
-                                if ((string.IsNullOrWhiteSpace(path) != true)) {
+                                if (!string.IsNullOrWhiteSpace(path)) {
                                     // The returned name is relative to the projectimages folder in
                                     // app data. An empty result leaves the image blank without a
                                     // message.
-                                    string filepath = (global::Xamarin.Essentials.FileSystem.AppDataDirectory + ("/projectimages/" + path));
+                                    string filepath = global::Xamarin.Essentials.FileSystem.AppDataDirectory + "/projectimages/" + path;
                                     this.Global.EditedImagePath = filepath;
                                     global::Xamarin.Forms.Device.BeginInvokeOnMainThread(delegate {
                                         this.editedImage.Source = filepath;
@@ -76,7 +76,7 @@ namespace JalmeRio.Pages {
                                 });
                             }
                         }
-                        else if (this.offlineStatusShown != true) {
+                        else if (!this.offlineStatusShown) {
                             // Without a network the user is sent on to choosing a status rather
                             // than left on an empty image, once; coming back from there stays here.
                             this.offlineStatusShown = true;
@@ -98,10 +98,10 @@ namespace JalmeRio.Pages {
         private void EditImage_Clicked(object sender, EventArgs e) {
             // Ignores repeated taps while the editor is open; the field is cleared when the editor
             // disappears.
-            if ((this.editImagePage != null)) {
+            if (this.editImagePage != null) {
                 return;
             }
-            if ((string.IsNullOrWhiteSpace(Global.EditedImagePath) != true)) {
+            if (!string.IsNullOrWhiteSpace(Global.EditedImagePath)) {
                 this.editImagePage = new global::JalmeRio.Pages.EditImagePage() {
                         Global = Global};
                 this.editImagePage.Disappearing += delegate(object sender2, EventArgs e2) {
@@ -127,14 +127,14 @@ namespace JalmeRio.Pages {
         private async void Back_Clicked(object sender, EventArgs e) {
             // The flag is never reset, so only the first tap pops and a double tap cannot also
             // remove the page below.
-            if ((this.backed != true)) {
+            if (!this.backed) {
                 this.backed = true;
                 await Navigation.PopAsync();
             }
         }
         
         private void Send_Clicked(object sender, EventArgs e) {
-            if ((this.chooseStatusPage != null)) {
+            if (this.chooseStatusPage != null) {
                 return;
             }
             this.chooseStatusPage = new global::JalmeRio.Pages.ChooseStatusPage() {
