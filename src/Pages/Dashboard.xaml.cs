@@ -37,7 +37,7 @@ namespace JalmeRio.Pages
       {
         if (ApiClient.LastAddedGlobal.Section == Models.Section.Inspection)
         {
-          if (ApiClient.LastAddedGlobal.InspectionType != 0)
+          if (ApiClient.LastAddedGlobal.InspectionType != Models.InspectionType.Undefined)
           {
             if (ApiClient.LastAddedGlobal.TekeningId > 0)
             {

@@ -42,17 +42,17 @@ namespace JalmeRio.Pages
         public EditedImageModel EditedImageModel { get; set; }
         private string Barcode { get; set; }
         private string LogbookName { get; set; }
-        public static readonly BindableProperty BoxHeightContraintProperty = BindableProperty.Create(nameof(BoxHeightContraint), typeof(Constraint), typeof(MapPage), null);
-        public Constraint BoxHeightContraint
+        public static readonly BindableProperty BoxHeightConstraintProperty = BindableProperty.Create(nameof(BoxHeightConstraint), typeof(Constraint), typeof(MapPage), null);
+        public Constraint BoxHeightConstraint
         {
-            get => (Constraint)GetValue(BoxHeightContraintProperty);
-            set => SetValue(BoxHeightContraintProperty, value);
+            get => (Constraint)GetValue(BoxHeightConstraintProperty);
+            set => SetValue(BoxHeightConstraintProperty, value);
         }
-        public static readonly BindableProperty BoxWidthContraintProperty = BindableProperty.Create(nameof(BoxWidthContraint), typeof(Constraint), typeof(MapPage), null);
-        public Constraint BoxWidthContraint
+        public static readonly BindableProperty BoxWidthConstraintProperty = BindableProperty.Create(nameof(BoxWidthConstraint), typeof(Constraint), typeof(MapPage), null);
+        public Constraint BoxWidthConstraint
         {
-            get => (Constraint)GetValue(BoxWidthContraintProperty);
-            set => SetValue(BoxWidthContraintProperty, value);
+            get => (Constraint)GetValue(BoxWidthConstraintProperty);
+            set => SetValue(BoxWidthConstraintProperty, value);
         }
         public MapPage()
         {
@@ -89,7 +89,7 @@ namespace JalmeRio.Pages
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (ImageModel == null || Global.Section == 0)
+                if (ImageModel == null || Global.Section == Section.Undefined)
                 {
                     // Without an image or a section, the page cannot work, so it returns to the
                     // root.
@@ -125,9 +125,7 @@ namespace JalmeRio.Pages
 
                 // The returned value is a file path. It is used both to measure the image and as
                 // the Image source.
-                var stream = await CachedImageHelper.GetCachedImage(Global.TekeningId.ToString());
-
-                var path = stream;
+                var path = await CachedImageHelper.GetCachedImage(Global.TekeningId.ToString());
 
                 realSize = DependencyService.Get<IImageSizeCalculator>().GetRealImageSize(path);
 
@@ -141,7 +139,7 @@ namespace JalmeRio.Pages
                         crosshairContainer.ImageSize = realSize;
                         // This scale fits the image to the page width. For example, a page 360
                         // wide and an image 1440 pixels wide give 0.25.
-                        float initialScaleY = (float)Width / realSize.Width;
+                        float initialScale = (float)Width / realSize.Width;
 
                         // With no layout flags, the bounds are the image's real pixel size, and
                         // the zoom container scales the whole layout. Marker positions in
@@ -152,7 +150,7 @@ namespace JalmeRio.Pages
 
                         crosshairMapImage.Source = path;
 
-                        crosshairContainer.InitialScale(initialScaleY);
+                        crosshairContainer.InitialScale(initialScale);
 
                         if (Global.TekeningX > 0 && Global.TekeningY > 0)
                         {
@@ -177,7 +175,7 @@ namespace JalmeRio.Pages
                     {
                         crosshairAbsoluteContainer.IsVisible = false;
                         framesContainer.ImageSize = realSize;
-                        float initialScaleY = (float)Width / realSize.Width;
+                        float initialScale = (float)Width / realSize.Width;
 
                         AbsoluteLayout.SetLayoutFlags(framesMapImage, AbsoluteLayoutFlags.None);
                         AbsoluteLayout.SetLayoutBounds(framesMapImage,
@@ -185,7 +183,7 @@ namespace JalmeRio.Pages
 
                         framesMapImage.Source = path;
 
-                        framesContainer.InitialScale(initialScaleY);
+                        framesContainer.InitialScale(initialScale);
 
                         if (Global.TekeningX > 0 && Global.TekeningY > 0)
                         {

@@ -12,8 +12,8 @@ namespace JalmeRio.Pages
         /// Each field is non-null only while its page is pushed. The handlers return early when it
         /// is non-null, so a repeated tap opens no second copy.
         /// </summary>
-        private SendListOverviewPage sendListOverviewPage;
-        private SendListOverviewPage sendListOverviewPage2;
+        private SendListOverviewPage readyListPage;
+        private SendListOverviewPage notReadyListPage;
         private ProjectPage projectPage;
         private SyncPage syncPage;
         /// <summary>
@@ -29,37 +29,37 @@ namespace JalmeRio.Pages
 
         private async void ReadyList_Clicked(object sender, EventArgs e)
         {
-            if(sendListOverviewPage != null)
+            if(readyListPage != null)
                 return;
 
-            sendListOverviewPage = new SendListOverviewPage
+            readyListPage = new SendListOverviewPage
             {
                 ShowReadyItems = true
             };
             // Clearing the field on Disappearing lets the button open the list again later.
-            sendListOverviewPage.Disappearing += (sender2, e2) =>
+            readyListPage.Disappearing += (sender2, e2) =>
             {
-                sendListOverviewPage = null;
+                readyListPage = null;
             };
 
-            await Navigation.PushAsync(sendListOverviewPage);
+            await Navigation.PushAsync(readyListPage);
         }
 
         private async void NotReadyList_Clicked(object sender, EventArgs e)
         {
-            if (sendListOverviewPage2 != null)
+            if (notReadyListPage != null)
                 return;
 
-            sendListOverviewPage2 = new SendListOverviewPage
+            notReadyListPage = new SendListOverviewPage
             {
                 ShowReadyItems = false // Not ready...
             };
-            sendListOverviewPage2.Disappearing += (sender2, e2) =>
+            notReadyListPage.Disappearing += (sender2, e2) =>
             {
-                sendListOverviewPage2 = null;
+                notReadyListPage = null;
             };
 
-            await Navigation.PushAsync(sendListOverviewPage2);
+            await Navigation.PushAsync(notReadyListPage);
         }
 
         private void Project_Clicked(object sender, EventArgs e)

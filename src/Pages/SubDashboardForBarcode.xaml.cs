@@ -20,41 +20,41 @@ namespace JalmeRio.Pages
             InitializeComponent();
         }
 
-        void Button_Clicked(object sender, EventArgs e)
+        void WithoutMap_Clicked(object sender, EventArgs e)
         {
             if (IsClicked)
             {
                 return;
             }
             IsClicked = true;
-            var ScanPage = new ScanPage
+            var scanPage = new ScanPage
             {
                 Global = new Global { Section = Section.ReportWithBarCode }
             };
             // Without this reset both buttons stay dead after the first scan.
-            ScanPage.Disappearing += (sender2, e2) =>
+            scanPage.Disappearing += (sender2, e2) =>
             {
                 IsClicked = false;
             };
-            Navigation.PushAsync(ScanPage);
+            Navigation.PushAsync(scanPage);
         }
 
-        void Button_Clicked_1(object sender, EventArgs e)
+        void OnMap_Clicked(object sender, EventArgs e)
         {
             if (IsClicked)
             {
                 return;
             }
             IsClicked = true;
-            var ScanPage = new ScanPage
+            var scanPage = new ScanPage
             {
                 Global = new Global { Section = Section.Inspection, InspectionType = InspectionType.WithBarcode }
             };
-            ScanPage.Disappearing += (sender2, e2) =>
+            scanPage.Disappearing += (sender2, e2) =>
             {
                 IsClicked = false;
             };
-            Navigation.PushAsync(ScanPage);
+            Navigation.PushAsync(scanPage);
         }
 
         void Back_Clicked(object sender, EventArgs e)

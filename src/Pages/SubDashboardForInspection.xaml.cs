@@ -25,7 +25,7 @@ namespace JalmeRio.Pages
                 inspectingBorder.IsVisible = true;
             }
         }
-        private void Button_Clicked(object sender, EventArgs e)
+        private void NewReport_Clicked(object sender, EventArgs e)
         {
             // The flag is shared by both buttons, so double taps or tapping both push only one
             // page.
@@ -50,7 +50,7 @@ namespace JalmeRio.Pages
             Navigation.PushAsync(page);
 
         }
-         private void Button_Clicked_1(object sender, EventArgs e)
+         private void ExistingReport_Clicked(object sender, EventArgs e)
         {
             if (IsClicked) return;
             IsClicked = true;

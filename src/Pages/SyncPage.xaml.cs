@@ -18,12 +18,12 @@ namespace JalmeRio.Pages {
         /// this page instance, so starting over goes through TryAgain_Clicked, which builds a new
         /// page.
         /// </summary>
-        private bool syncPickerButton_Clicked = false;
+        private bool syncPickerButtonClicked = false;
         /// <summary>
         /// This flag blocks overlapping location syncs. It is cleared only after the barcode step
         /// has finished.
         /// </summary>
-        private bool locationPickedButton_Clicked = false;
+        private bool locationPickedButtonClicked = false;
         ProjectPage projectPage = null;
         Dashboard dashboard = null;
         
@@ -99,9 +99,9 @@ namespace JalmeRio.Pages {
         private async void SyncPickerButton_Clicked(object sender, EventArgs e)
         {
             //check if the button was clicked already
-            if(syncPickerButton_Clicked)
+            if(syncPickerButtonClicked)
                 return;
-            syncPickerButton_Clicked = true;
+            syncPickerButtonClicked = true;
 
             if (syncPicker.SelectedIndex > 0)
             {
@@ -259,10 +259,10 @@ namespace JalmeRio.Pages {
         //locationpickbutton clicked  handler
         private async void LocationPickedButton_Clicked(object sender, EventArgs e)
         {
-            if (locationPickedButton_Clicked)
+            if (locationPickedButtonClicked)
                 return;
             else
-                locationPickedButton_Clicked = true;
+                locationPickedButtonClicked = true;
             
             await Task.Run(async () => { 
                 // With no location selected, nothing happens.
@@ -320,7 +320,7 @@ namespace JalmeRio.Pages {
                                 Api.ApiClient.Synced = true;
                                 // The flag is reset on the main thread together with Synced, which
                                 // allows this location sync to run again.
-                                locationPickedButton_Clicked = false;
+                                locationPickedButtonClicked = false;
                             });
                         }
                         Device.BeginInvokeOnMainThread(() =>
