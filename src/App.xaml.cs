@@ -5,6 +5,7 @@ using JalmeRio.Pages;
 using PCLStorage;
 using Syncfusion.Licensing;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace JalmeRio
 {

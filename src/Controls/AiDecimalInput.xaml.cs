@@ -10,7 +10,7 @@ namespace JalmeRio.Controls
         /// Two-way by default, so text typed into the entry flows back to whatever the consumer
         /// binds to QuestionValue.
         /// </summary>
-        public static readonly BindableProperty QuestionValueEntrylProperty = BindableProperty.Create("QuestionValue", typeof(string), typeof(AiDecimalInput), "", BindingMode.TwoWay);
+        public static readonly BindableProperty QuestionValueEntryProperty = BindableProperty.Create("QuestionValue", typeof(string), typeof(AiDecimalInput), "", BindingMode.TwoWay);
 
 
         /// <summary>
@@ -35,8 +35,8 @@ namespace JalmeRio.Controls
         /// </summary>
         public string QuestionValue
         {
-            get { return (string)GetValue(QuestionValueEntrylProperty); }
-            set { SetValue(QuestionValueEntrylProperty, value); }
+            get { return (string)GetValue(QuestionValueEntryProperty); }
+            set { SetValue(QuestionValueEntryProperty, value); }
         }
     }
 }

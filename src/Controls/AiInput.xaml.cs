@@ -9,7 +9,7 @@ namespace JalmeRio.Controls
     public partial class AiInput : ContentView
     {
         public static readonly BindableProperty QuestionTitleLabelProperty = BindableProperty.Create("QuestionTitle", typeof(string), typeof(AiInput), "Vraag?", BindingMode.OneWay);
-        public static readonly BindableProperty QuestionValueEntrylProperty = BindableProperty.Create("QuestionValue", typeof(string), typeof(AiInput), "", BindingMode.OneWay);
+        public static readonly BindableProperty QuestionValueEntryProperty = BindableProperty.Create("QuestionValue", typeof(string), typeof(AiInput), "", BindingMode.OneWay);
         public static readonly BindableProperty InputIsEnabledProperty = BindableProperty.Create("InputIsEnabled", typeof(bool), typeof(AiInput), true, BindingMode.OneWay);
         /// <summary>
         /// This one default list instance is shared by every AiInput.
@@ -40,8 +40,8 @@ namespace JalmeRio.Controls
 
         public string QuestionValue
         {
-            get { return (String)GetValue(QuestionValueEntrylProperty); }
-            set { SetValue(QuestionValueEntrylProperty, value); }
+            get { return (String)GetValue(QuestionValueEntryProperty); }
+            set { SetValue(QuestionValueEntryProperty, value); }
         }
 
         public Boolean InputIsEnabled

@@ -114,9 +114,6 @@ namespace JalmeRio.Controls
                 xOffset = -((Content.Width - (Content.Width * Content.Scale)) / 2);
                 yOffset = -((Content.Height - (Content.Height * Content.Scale)) / 2);
 
-                var yOffset1 = yOffset;
-                var xOffset1 = xOffset;
-
                 // Slack between container and image at minimum zoom; it widens the upper
                 // translation limit.
                 var minTranslateYSource = (Content.Height - minScale * ImageSize.Height);
@@ -125,8 +122,8 @@ namespace JalmeRio.Controls
 
                 // Lower limit keeps the scaled image's right edge from passing the container's
                 // right; the upper limit is the left-aligned position plus the slack.
-                var screenXOffset = (-(screenWidthScale - Content.Width)) + xOffset1;
-                var maxTranslateX = xOffset1 + minTranslateXSource;
+                var screenXOffset = (-(screenWidthScale - Content.Width)) + xOffset;
+                var maxTranslateX = xOffset + minTranslateXSource;
 
                 if (Content.TranslationX > maxTranslateX)
                 {
@@ -138,8 +135,8 @@ namespace JalmeRio.Controls
                     Content.TranslationX = screenXOffset;
                 }
 
-                var screenYOffset = (-(screenHeightScale - Content.Height)) + yOffset1;
-                var maxTranslateY = yOffset1 + minTranslateYSource;
+                var screenYOffset = (-(screenHeightScale - Content.Height)) + yOffset;
+                var maxTranslateY = yOffset + minTranslateYSource;
 
                 if (Content.TranslationY < screenYOffset)
                 {
@@ -162,10 +159,9 @@ namespace JalmeRio.Controls
             // At 23 or above markers keep whatever scale they last had.
             if (currentScale > 0 && currentScale < 23) // limit marker size
             {
-                var c = Content;
-                if (c is AbsoluteLayout)
+                if (Content is AbsoluteLayout)
                 {
-                    foreach (var v in ((AbsoluteLayout)c).Children)
+                    foreach (var v in ((AbsoluteLayout)Content).Children)
                     {
                         if (v is Frame)
                         {
