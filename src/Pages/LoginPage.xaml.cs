@@ -29,7 +29,7 @@ namespace JalmeRio.Pages
             }
         }
 
-        public async void OnSave(object o, EventArgs e)
+        public async void OnLogin(object o, EventArgs e)
         {
             var username = Username.Text;
             var password = Password.Text;

@@ -68,8 +68,8 @@ namespace JalmeRio.Pages {
 				}
 
 				// Removed first, so the handler is subscribed once however often the page appears.
-				ItemList.ItemTapped -= ItemList_ItemSelected;
-				ItemList.ItemTapped += ItemList_ItemSelected;
+				ItemList.ItemTapped -= ItemList_ItemTapped;
+				ItemList.ItemTapped += ItemList_ItemTapped;
 			});
 		}
 
@@ -89,7 +89,7 @@ namespace JalmeRio.Pages {
 		/// itemSelected blocks repeat taps until the pushed page disappears. In the send branch it
 		/// is never reset because the page is replaced.
 		/// </summary>
-		private async void ItemList_ItemSelected(object sender, ItemTappedEventArgs e)
+		private async void ItemList_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
 			if (itemSelected)
 				return;
