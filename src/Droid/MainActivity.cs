@@ -77,11 +77,11 @@ namespace JalmeRio.Droid
             LoadApplication(new App());
 
             // Asks for camera permission on every start; the return value is ignored.
-            GetCameraPermissionAsync(this);
+            GetCameraPermission(this);
 
         }
 
-        public static bool GetCameraPermissionAsync(Activity activity)
+        public static bool GetCameraPermission(Activity activity)
         {
 
             ActivityCompat.RequestPermissions(activity, new[] { Android.Manifest.Permission.Camera }, 123);
